@@ -71,10 +71,10 @@ namespace BrateNex.Tests
         public void OpenPortConfiguresTheStandInScanner()
         {
             string port = SerialLine();
-            string stubs = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(stubs, "stubs")))
-                stubs = Path.GetDirectoryName(stubs.TrimEnd('/'));
-            Start(Path.Combine(stubs, "stubs", "scanner-device"), port + "-device 4006381333931");
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "stubs")))
+                root = Path.GetDirectoryName(root.TrimEnd('/'));
+            Start(Path.Combine(root, "stubs", "scanner-device"), port + "-device 4006381333931");
             HHSDKScanner scanner = Scanner("9600", port);
             Assert.True(scanner.OpenPort(), string.Join("\n", messages));
             Assert.Empty(messages);
