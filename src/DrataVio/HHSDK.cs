@@ -135,6 +135,10 @@ namespace DrataVio
         private string _portName = string.Empty;
         private bool bScanRunning = false;
         private string sResult = "";
+        /// <summary>
+        /// Guards bScanRunning and sResult, which the timer thread and the serial event thread share
+        /// </summary>
+        private readonly object scanLock = new object();
 
         private Form _Form = null;
         System.Timers.Timer tTimeout;
@@ -229,7 +233,15 @@ namespace DrataVio
         /// </summary>
         private void TTimeout_Elapsed(object sender, ElapsedEventArgs e)
         {
-            ScanStop();
+            lock (scanLock)
+            {
+                // A read that was delivered meanwhile has already stopped the scan.
+                if (!bScanRunning)
+                {
+                    return;
+                }
+                ScanStop();
+            }
             // Invoke blocks this timer thread until the delegate has run on the form's UI thread.
             _Form.Invoke(ScannerDelegate, new object[] { "Timeout", MessageType.Timeout });
         }
@@ -258,33 +270,38 @@ namespace DrataVio
                 // The code waits one second after opening before the first command is sent.
                 Thread.Sleep(1000);
 
-                // The three configuration steps run in this order, and the first failure returns
-                // false with the port left open.
+                // The three configuration steps run in this order, and the first failure closes
+                // the port again and returns false.
                 if (!ScanGetREVINF())
                 {
+                    comPort.Close();
                     _Form.Invoke(ScannerDelegate, new object[] { "Scanner not found!", MessageType.Error });
                     return false;
                 }
                 if (!ScanSetSUFFIX())
                 {
+                    comPort.Close();
                     _Form.Invoke(ScannerDelegate, new object[] { "Not possible to set Suffix!", MessageType.Error });
                     return false;
                 }
                 if (!ScanSetTIMEOUT())
                 {
+                    comPort.Close();
                     _Form.Invoke(ScannerDelegate, new object[] { "Not possible to set Timeout!", MessageType.Error });
                     return false;
                 }
 
                 // The handler is attached only after configuration. Before this point,
                 // readResponse polls the port itself and nothing else drains the incoming bytes.
-                // Each successful call adds one more subscription.
+                // The subscription of an earlier open is removed first, so there is only ever one.
+                comPort.DataReceived -= new SerialDataReceivedEventHandler(ReceiveData);
                 comPort.DataReceived += new SerialDataReceivedEventHandler(ReceiveData);
                 return true;
             }
             catch (Exception ex)
             {
                 // Parse, open and I/O failures all end here as a single Error message.
+                comPort.Close();
                 _Form.Invoke(ScannerDelegate, new object[] { ex.Message, MessageType.Error });
                 return false;
             }
@@ -306,19 +323,22 @@ namespace DrataVio
         /// </summary>
         public void ScanStart()
         {
-            // A second call while a scan is running is ignored, so the running timeout is not
-            // restarted.
-            if (!bScanRunning)
+            lock (scanLock)
             {
-                // Stale bytes are discarded and the buffer is cleared before the trigger, so an
-                // earlier reply is not mistaken for part of this read.
-                comPort.DiscardInBuffer();
-                comPort.DiscardOutBuffer();
-                sResult = "";
-                bScanRunning = true;
-                // Setting Enabled to true starts a new full interval for the timeout.
-                tTimeout.Enabled = true;
-                WriteData(COMMAND_SCAN_START);
+                // A second call while a scan is running is ignored, so the running timeout is not
+                // restarted.
+                if (!bScanRunning)
+                {
+                    // Stale bytes are discarded and the buffer is cleared before the trigger, so an
+                    // earlier reply is not mistaken for part of this read.
+                    comPort.DiscardInBuffer();
+                    comPort.DiscardOutBuffer();
+                    sResult = "";
+                    bScanRunning = true;
+                    // Setting Enabled to true starts a new full interval for the timeout.
+                    tTimeout.Enabled = true;
+                    WriteData(COMMAND_SCAN_START);
+                }
             }
         }
 
@@ -439,30 +459,37 @@ namespace DrataVio
         {
             // This handler runs on a serial-port worker thread. Data that arrives while no scan is
             // running is left unread in the port buffer.
-            if (bScanRunning)
+            lock (scanLock)
             {
-                try
+                if (bScanRunning)
                 {
-                    ASCIIEncoding encoding = new ASCIIEncoding();
-                    // The end of a read is STX followed by ETX, which is the suffix that
-                    // ScanSetSUFFIX configures.
-                    byte[] terminatorBytes = new byte[] { 0x02, 0x03 };
-                    string terminator = encoding.GetString(terminatorBytes);
-
-                    // The read may arrive in several events, so the pieces accumulate in sResult
-                    // until the terminator appears.
-                    sResult += comPort.ReadExisting();
-                    if (sResult.Contains(terminator))
+                    try
                     {
-                        // Only the first STX ETX pair is removed. Any text received after it stays
-                        // in the string that is delivered.
-                        _Form.Invoke(ScannerDelegate, new object[] { sResult.Remove(sResult.IndexOf(terminator), terminator.Length), MessageType.Incoming });
-                        // The scan is stopped after delivery, which also disables the timeout.
-                        ScanStop();
+                        ASCIIEncoding encoding = new ASCIIEncoding();
+                        // The end of a read is STX followed by ETX, which is the suffix that
+                        // ScanSetSUFFIX configures.
+                        byte[] terminatorBytes = new byte[] { 0x02, 0x03 };
+                        string terminator = encoding.GetString(terminatorBytes);
+
+                        // The read may arrive in several events, so the pieces accumulate in sResult
+                        // until the terminator appears.
+                        sResult += comPort.ReadExisting();
+                        if (sResult.Contains(terminator))
+                        {
+                            // Only the first STX ETX pair is removed. Any text received after it stays
+                            // in the string that is delivered.
+                            // BeginInvoke does not wait for the form's thread, which may itself be
+                            // waiting in ClosePort for this handler to return.
+                            _Form.BeginInvoke(ScannerDelegate, new object[] { sResult.Remove(sResult.IndexOf(terminator), terminator.Length), MessageType.Incoming });
+                            // The scan is stopped once the read is handed on, which also disables
+                            // the timeout.
+                            ScanStop();
+                        }
                     }
-                }
-                catch (Exception)
-                {
+                    catch (Exception ex)
+                    {
+                        _Form.BeginInvoke(ScannerDelegate, new object[] { ex.Message, MessageType.Error });
+                    }
                 }
             }
         }
