@@ -221,7 +221,7 @@ namespace DrataVio
         {
             // The timer starts disabled and is only enabled by ScanStart. Elapsed fires on a
             // thread-pool thread, not on the form's thread, and because AutoReset is left at its
-            // default, it keeps firing every 5100 ms until ScanStop disables it.
+            // default, it keeps firing every 5100 ms until ScanStop or ClosePort disables it.
             tTimeout = new System.Timers.Timer() { Enabled = false, Interval = 5100 };
             tTimeout.Elapsed += new ElapsedEventHandler(TTimeout_Elapsed);
         }
@@ -312,6 +312,13 @@ namespace DrataVio
         /// </summary>
         public void ClosePort()
         {
+            // A running scan ends with the port, so its timeout does not fire on the closed port
+            // and a ScanStart after the next OpenPort starts a new scan.
+            lock (scanLock)
+            {
+                bScanRunning = false;
+                tTimeout.Enabled = false;
+            }
             comPort.Close();
             // The message is sent through the form, so _Form and ScannerDelegate must be set even
             // just to close the port.

@@ -67,19 +67,50 @@ namespace BrateNex.Tests
             return scanner;
         }
 
-        [Fact]
-        public void OpenPortConfiguresTheStandInScanner()
+        /// <summary>
+        /// Starts the stand-in scanner (stubs/scanner-device) on the device's end of the line.
+        /// </summary>
+        private void StartDevice(string port)
         {
-            string port = SerialLine();
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!Directory.Exists(Path.Combine(root, "stubs")))
                 root = Path.GetDirectoryName(root.TrimEnd('/'));
             Start(Path.Combine(root, "stubs", "scanner-device"), port + "-device 4006381333931");
+        }
+
+        [Fact]
+        public void OpenPortConfiguresTheStandInScanner()
+        {
+            string port = SerialLine();
+            StartDevice(port);
             HHSDKScanner scanner = Scanner("9600", port);
             Assert.True(scanner.OpenPort(), string.Join("\n", messages));
             Assert.Empty(messages);
             scanner.ClosePort();
             Assert.StartsWith("Normal: Port CLOSED at ", Assert.Single(messages));
+        }
+
+        [Fact]
+        public void ClosePortDuringAScanEndsItSoTheScanAfterReopeningRunsItsFullTimeout()
+        {
+            string port = SerialLine();
+            StartDevice(port);
+            HHSDKScanner scanner = Scanner("9600", port);
+            Assert.True(scanner.OpenPort());
+            scanner.ScanStart();
+            scanner.ClosePort();
+            Assert.True(scanner.OpenPort());
+            scanner.ScanStart();
+            DateTime started = DateTime.Now;
+            // Mono never raises DataReceived, so the scan ends in Timeout, 5100 ms after it started.
+            while (!messages.Contains("Timeout: Timeout") && DateTime.Now < started.AddSeconds(10))
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            Assert.Contains("Timeout: Timeout", messages);
+            Assert.InRange((DateTime.Now - started).TotalMilliseconds, 4600, 8000);
+            scanner.ClosePort();
         }
 
         [Fact]
