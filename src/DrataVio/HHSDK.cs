@@ -626,7 +626,7 @@ namespace DrataVio
 
         /* This function is used to control the camera flash when flash support is enabled.*/
         [DllImport("HH_SDK3.dll", CallingConvention=CallingConvention.Cdecl)]
-        public static extern bool SetCameraFlashState(byte pbyCameraFlashState);
+        public static extern bool SetCameraFlashState(byte byCameraFlashState);
 
         /* This function is used to retrieve the camera flash state.*/
         [DllImport("HH_SDK3.dll", CallingConvention=CallingConvention.Cdecl)]
@@ -636,7 +636,7 @@ namespace DrataVio
         public static extern unsafe bool GetLightSensorData(uint* pdwLuxReading);
 
         [DllImport("HH_SDK3.dll", CallingConvention=CallingConvention.Cdecl)]
-        public static extern unsafe bool GetProximitySensorData(uint* pdwProximityReadin);
+        public static extern unsafe bool GetProximitySensorData(uint* pdwProximityReading);
 
         /* This function is used to get the current CPU Power Limit*/
         [DllImport("HH_SDK3.dll", CallingConvention=CallingConvention.Cdecl)]
@@ -656,7 +656,7 @@ namespace DrataVio
 
         /* This function is used to get the serial number.*/
         [DllImport("HH_SDK3.dll", CallingConvention=CallingConvention.Cdecl)]
-        public static extern unsafe bool GetSerialNumber(byte* psValuet);
+        public static extern unsafe bool GetSerialNumber(byte* psValue);
 
         /* This function is used to get the degree bearing of the scanner relative the earths rotation.*/
         [DllImport("HH_SDK3.dll", CallingConvention=CallingConvention.Cdecl)]
